@@ -97,10 +97,10 @@ namespace DayZED2
             BitmapData dataLeft = this._image.LockBits(
             new Rectangle(0, 0, this._image.Width, this._image.Height),
             ImageLockMode.ReadOnly,
-            System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
-            // LockBits converts to 16-bit 565 here, so the buffer layout matches
-            // PixelType.UnsignedShort565 whatever the source format was.
-            GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgb, dataLeft.Width, dataLeft.Height, 0, OpenTK.Graphics.OpenGL.PixelFormat.Rgb, PixelType.UnsignedShort565, dataLeft.Scan0);
+            System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            // LockBits converts to 32-bit ARGB here (BGRA bytes in memory), so the buffer layout
+            // matches PixelFormat.Bgra with UnsignedByte whatever the source format was.
+            GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgb, dataLeft.Width, dataLeft.Height, 0, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, dataLeft.Scan0);
             this._image.UnlockBits(dataLeft);
 
             // No mipmaps are generated. The minifying filter must therefore be a non-mipmap mode,
@@ -205,12 +205,12 @@ namespace DayZED2
             
            GL.Color3(System.Drawing.Color.Green);
             GL.PointSize(10.0f);
-            // Green points come from Form1.TypesByValue, not from allGroupPos. Selection in
-            // GetSelection searches Form1.getGroupPos().
-            if (Form1.TypesByValue.Any())
+            // Green points come from allGroupPos, the list that GetSelection searches in
+            // Form1.getGroupPos().
+            if (allGroupPos.Any())
             {
 
-                foreach (PointF mappingLocation in Form1.TypesByValue)
+                foreach (PointF mappingLocation in allGroupPos)
                 {
 
                     GL.Begin(PrimitiveType.Points);
