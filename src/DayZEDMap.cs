@@ -159,6 +159,7 @@ namespace DayZED2
 
             // The V coordinate is flipped because Bitmap rows run top-down while GL's Y runs up.
             // With t = 1 at y = 0, the image appears upright.
+            GL.Enable(EnableCap.Texture2D);
             GL.Begin(PrimitiveType.Quads);
             GL.TexCoord2(0.0f, 1.0f); GL.Vertex2(0, 0);
             GL.TexCoord2(1.0f, 1.0f); GL.Vertex2(_image.Width, 0);
@@ -166,8 +167,9 @@ namespace DayZED2
             GL.TexCoord2(0.0f, 0.0f); GL.Vertex2(0, _image.Height);
 
             GL.End();
-            // Markers are drawn after the map quad so they land on top of it. They share the
-            // projection, so they are in map-pixel coordinates.
+            GL.Disable(EnableCap.Texture2D);
+            // Markers are drawn after the map quad so they land on top of it, untextured so they
+            // keep their own colours. They share the projection, so they are in map-pixel coordinates.
             drawPlayerSpawnpoints();
 
             drawGroupPos();
@@ -240,8 +242,9 @@ namespace DayZED2
             }
             if (e.Button == MouseButton.Middle)
             {
-                // This resets zoom only; the pan offset is kept and is not re-clamped here.
+                // This resets zoom; the pan offset is kept but re-clamped to the new limits.
                 this.zoomFactor = 1.0f;
+                FixViewportLimits();
             }
             if (e.Button == MouseButton.Left) {
                 GetSelection(GetMouseMapCoordinates(new Point(e.X, e.Y)));
