@@ -51,6 +51,7 @@ namespace DayZED2.Tests
         public Color Pixel(int x, int y)
         {
             OnRenderFrame(new FrameEventArgs());
+            // Mesa keeps the back buffer as drawn after the swap.
             GL.ReadBuffer(ReadBufferMode.Back);
             byte[] rgb = new byte[3];
             GL.ReadPixels(x, y, 1, 1, OpenTK.Graphics.OpenGL.PixelFormat.Rgb, PixelType.UnsignedByte, rgb);
