@@ -20,7 +20,6 @@ namespace DayZED2.Tests
         {
             Form1.LoadGroupPos(Form1Tests.Data("mapgrouppos.xml"));
             Form1.LoadPlayerSpawnPoints(Form1Tests.Data("cfgplayerspawnpoints.xml"));
-            Visible = true;
             OnLoad(EventArgs.Empty);
             Console.SetOut(output);
         }
