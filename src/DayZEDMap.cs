@@ -32,6 +32,8 @@ namespace DayZED2
         private List<PointF> allGroupPos = new List<PointF>();
         private List<Point> allPlayerSpawnpoints = new List<Point>();
         private PointF nearestPoint = new PointF(0.0f, 0.0f);
+        // The size of the letterboxed viewport of the last frame, in window pixels.
+        private int displayWidth, displayHeight;
         public DayZEDMap(int width, int height, string title, Bitmap image)
             : base(width, height, GraphicsMode.Default, title)
         {
@@ -124,8 +126,8 @@ namespace DayZED2
 
 
             float containerAspect = (float)_image.Width / (float)_image.Height;
-            int displayWidth = this.Width;
-            int displayHeight = (int)(this.Width / containerAspect);
+            displayWidth = this.Width;
+            displayHeight = (int)(this.Width / containerAspect);
 
             if (displayHeight > this.Height)
             {
@@ -138,7 +140,8 @@ namespace DayZED2
 
             // The viewport is letterboxed to the image's aspect ratio and centred. For example, a
             // 2000x1000 image in an 800x600 window gives 800x400 with a 100-pixel band above and
-            // below. The local viewportX/viewportY here hide the pan fields of the same name.
+            // below. The local viewportX/viewportY here hide the pan fields of the same name; the mouse
+            // mapping and the pan limits use displayWidth/displayHeight.
             GL.Viewport(viewportX, viewportY, displayWidth, displayHeight);
 
             GL.MatrixMode(MatrixMode.Projection);
@@ -253,6 +256,8 @@ namespace DayZED2
         protected void GetSelection(PointF mousePosition) {
             PointF nextChosenGroupPosition = new PointF();
             Console.WriteLine("Origin Point is: " + mousePosition);
+            // With no group positions loaded, the selection stays as it is.
+            if (!Form1.getGroupPos().Any()) return;
             nextChosenGroupPosition = GetNearestElement(mousePosition, Form1.getGroupPos());
             this.nearestPoint = nextChosenGroupPosition;
             Console.WriteLine("Nearest Point is: " + nextChosenGroupPosition);
@@ -338,13 +343,13 @@ namespace DayZED2
         }
 
         /// <summary>
-        /// Pan is kept within [-(image size * zoom - window size), 0] on each axis. For example, a
-        /// 2000-pixel-wide image at zoom 1 in an 800-pixel window allows viewportX from -1200 to 0.
+        /// Pan is kept within [-(image size * zoom - viewport size), 0] on each axis. For example, a
+        /// 2000-pixel-wide image at zoom 1 in an 800-pixel-wide viewport allows viewportX from -1200 to 0.
         /// </summary>
         protected  void FixViewportLimits()
         {
-            float maxMoveLimitX = (_image.Width * this.zoomFactor) - this.Width;
-            float maxMoveLimitY = (_image.Height * this.zoomFactor) - this.Height;
+            float maxMoveLimitX = (_image.Width * this.zoomFactor) - displayWidth;
+            float maxMoveLimitY = (_image.Height * this.zoomFactor) - displayHeight;
             if (viewportX > 0) viewportX = 0;
             if (viewportY > 0) viewportY = 0;
             if (viewportX < -maxMoveLimitX) viewportX = -maxMoveLimitX;
@@ -398,16 +403,16 @@ namespace DayZED2
         {
         }
         /// <summary>
-        /// Screen Y is flipped to GL's bottom-up Y, then the pan is removed and the result divided
-        /// by zoom. For example, x = 100, viewportX = -200 and zoom 2 give mapX = 150. Points
-        /// outside the window return (-1, -1).
+        /// Screen Y is flipped to GL's bottom-up Y, then the letterbox band and the pan are removed
+        /// and the result divided by zoom. For example, x = 100 with no band, viewportX = -200 and
+        /// zoom 2 give mapX = 150. Points outside the window return (-1, -1).
         /// </summary>
         private Point GetMouseMapCoordinates(Point screenPoint)
         {
             if (screenPoint.X >= 0 && screenPoint.X < Width && screenPoint.Y >= 0 && screenPoint.Y < Height)
             {
-                int mapX = (int)((screenPoint.X - viewportX) / zoomFactor);
-                int mapY = (int)((this.Height - screenPoint.Y - viewportY) / zoomFactor);
+                int mapX = (int)((screenPoint.X - (Width - displayWidth) / 2 - viewportX) / zoomFactor);
+                int mapY = (int)((this.Height - screenPoint.Y - (Height - displayHeight) / 2 - viewportY) / zoomFactor);
 
                 return new Point(mapX, mapY);
             }

@@ -10,23 +10,25 @@ using Xunit;
 
 namespace DayZED2.Tests
 {
-    // A 400x300 map, top half black and bottom half white, in a window of the same size, with the
-    // markers of the test files.
+    // A map, by default 400x300 with its top half black and bottom half white, in a 400x300 window,
+    // with the markers of the test files.
     class TestMap : DayZEDMap
     {
         readonly StringWriter output = new StringWriter();
 
-        public TestMap() : base(400, 300, "Test", NewImage())
+        public TestMap(int imageWidth = 400, int imageHeight = 300) : base(400, 300, "Test", NewImage(imageWidth, imageHeight))
         {
             Form1.LoadGroupPos(Form1Tests.Data("mapgrouppos.xml"));
             Form1.LoadPlayerSpawnPoints(Form1Tests.Data("cfgplayerspawnpoints.xml"));
             OnLoad(EventArgs.Empty);
+            // The first frame sets the viewport that the mouse and the pan limits rest on.
+            OnRenderFrame(new FrameEventArgs());
             Console.SetOut(output);
         }
 
-        static Bitmap NewImage()
+        static Bitmap NewImage(int width, int height)
         {
-            Bitmap image = new Bitmap(400, 300);
+            Bitmap image = new Bitmap(width, height);
             using (Graphics graphics = Graphics.FromImage(image))
             {
                 graphics.Clear(Color.White);
@@ -49,6 +51,7 @@ namespace DayZED2.Tests
 
         public Color Pixel(int x, int y)
         {
+            // The first frame sets the viewport that the mouse and the pan limits rest on.
             OnRenderFrame(new FrameEventArgs());
             // Mesa keeps the back buffer as drawn after the swap.
             GL.ReadBuffer(ReadBufferMode.Back);
@@ -85,7 +88,18 @@ namespace DayZED2.Tests
                 string empty = Path.GetTempFileName();
                 File.WriteAllText(empty, "<map />");
                 Form1.LoadGroupPos(empty);
-                Assert.Throws<ArgumentException>(() => map.Click(MouseButton.Left, 10, 10));
+                // With no group positions loaded, a left click keeps the selection and throws nothing.
+                map.Click(MouseButton.Left, 10, 10);
+            }
+            // A square map is shown in a centred 300x300 viewport with a 50-pixel band at each side,
+            // and panned up to its right edge.
+            using (TestMap map = new TestMap(600, 600))
+            {
+                map.Click(MouseButton.Left, 50, 299);
+                Assert.Equal("{X=0, Y=1}", map.Printed("Origin Point is:"));
+                map.Drag(-5000, -5000);
+                map.Click(MouseButton.Left, 349, 299);
+                Assert.Equal("{X=599, Y=1}", map.Printed("Origin Point is:"));
             }
         }
 
