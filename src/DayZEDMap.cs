@@ -96,14 +96,14 @@ namespace DayZED2
             GL.GenTextures(1, out textureId);
             GL.BindTexture(TextureTarget.Texture2D, textureId);
 
-            BitmapData dataLeft = this._image.LockBits(
+            BitmapData bitmapData = this._image.LockBits(
             new Rectangle(0, 0, this._image.Width, this._image.Height),
             ImageLockMode.ReadOnly,
             System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             // LockBits converts to 32-bit ARGB here (BGRA bytes in memory), so the buffer layout
             // matches PixelFormat.Bgra with UnsignedByte whatever the source format was.
-            GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgb, dataLeft.Width, dataLeft.Height, 0, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, dataLeft.Scan0);
-            this._image.UnlockBits(dataLeft);
+            GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgb, bitmapData.Width, bitmapData.Height, 0, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, bitmapData.Scan0);
+            this._image.UnlockBits(bitmapData);
 
             // No mipmaps are generated. The minifying filter must therefore be a non-mipmap mode,
             // or the texture would be incomplete and sample as black.
@@ -135,14 +135,13 @@ namespace DayZED2
                 displayHeight = this.Height;
             }
 
-            int viewportX = (this.Width - displayWidth) / 2;
-            int viewportY = (this.Height - displayHeight) / 2;
+            int offsetX = (this.Width - displayWidth) / 2;
+            int offsetY = (this.Height - displayHeight) / 2;
 
             // The viewport is letterboxed to the image's aspect ratio and centred. For example, a
             // 2000x1000 image in an 800x600 window gives 800x400 with a 100-pixel band above and
-            // below. The local viewportX/viewportY here hide the pan fields of the same name; the mouse
-            // mapping and the pan limits use displayWidth/displayHeight.
-            GL.Viewport(viewportX, viewportY, displayWidth, displayHeight);
+            // below. The mouse mapping and the pan limits use displayWidth/displayHeight.
+            GL.Viewport(offsetX, offsetY, displayWidth, displayHeight);
 
             GL.MatrixMode(MatrixMode.Projection);
             GL.LoadIdentity();
