@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Diagnostics.Eventing.Reader;
 
-using System.Drawing;
 using System.Drawing.Imaging; //BitmapData
 
 using OpenTK;
@@ -125,13 +124,12 @@ namespace DayZED2
             GL.BindTexture(TextureTarget.Texture2D, textureId);
 
 
-            float containerAspect = (float)_image.Width / (float)_image.Height;
             displayWidth = this.Width;
-            displayHeight = (int)(this.Width / containerAspect);
+            displayHeight = (int)(this.Width / imageAspect);
 
             if (displayHeight > this.Height)
             {
-                displayWidth = (int)(this.Height * containerAspect);
+                displayWidth = (int)(this.Height * imageAspect);
                 displayHeight = this.Height;
             }
 
@@ -328,8 +326,8 @@ namespace DayZED2
 
                 // X follows the drag direction. Y is inverted because mouse Y grows downward while
                 // the map's Y grows upward.
-                viewportX -= (deltaX * (-1));
-                viewportY += (deltaY * (-1));
+                viewportX += deltaX;
+                viewportY -= deltaY;
 
 
                 FixViewportLimits();
@@ -415,7 +413,7 @@ namespace DayZED2
 
                 return new Point(mapX, mapY);
             }
-            return new Point(-1, -1); ;
+            return new Point(-1, -1);
         }
 
         /// <summary>

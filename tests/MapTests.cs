@@ -51,7 +51,7 @@ namespace DayZED2.Tests
 
         public Color Pixel(int x, int y)
         {
-            // The first frame sets the viewport that the mouse and the pan limits rest on.
+            // A new frame shows the state after the last mouse event.
             OnRenderFrame(new FrameEventArgs());
             // Mesa keeps the back buffer as drawn after the swap.
             GL.ReadBuffer(ReadBufferMode.Back);
